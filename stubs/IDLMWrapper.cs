@@ -101,7 +101,7 @@ namespace IDLMWrapper.Profile
         {
             JsonObject data = IdentityData.Load();
             IdentityUser user = IdentityData.Part<IdentityUser>(data, "user");
-            if (string.IsNullOrEmpty(user.token) || headers?.Get("Authorization") != "Bearer " + user.token)
+            if (!user.Authorizes(headers?.Get("Authorization")))
             {
                 throw new IUSWrapperException("unauthorized");
             }

@@ -97,8 +97,7 @@ namespace Identity.AuthZ.SDK.Client
         // A null role asks only whether the user has an entry in the realm.
         private bool HasRole(string realmId, string authId, string role)
         {
-            IdentityUser user = IdentityData.Part<IdentityUser>("user");
-            if (string.IsNullOrEmpty(user.token) || m_requestHeader.m_headers.GetValueOrDefault("Authorization") != "Bearer " + user.token)
+            if (!IdentityData.Part<IdentityUser>("user").Authorizes(m_requestHeader.m_headers.GetValueOrDefault("Authorization")))
             {
                 throw new AuthZException("unauthorized");
             }

@@ -12,6 +12,17 @@ namespace Stubs
         public string iamUserId;
         public string authId;
         public string token;
+
+        public bool Is(string userId)
+        {
+            return userId != null && userId == iamUserId;
+        }
+
+        // Whether an Authorization header carries this user's bearer token.
+        public bool Authorizes(string authorization)
+        {
+            return !string.IsNullOrEmpty(token) && authorization == "Bearer " + token;
+        }
     }
 
     internal class AuthZEntry

@@ -39,14 +39,14 @@ namespace ROAHelper.Utils
         public static string GetAuthID(string userId)
         {
             IdentityUser user = IdentityData.Part<IdentityUser>("user");
-            return userId != null && userId == user.iamUserId ? user.authId : null;
+            return user.Is(userId) ? user.authId : null;
         }
 
         public static WebHeaderCollection GetOAuth2Header(IUSOptions options)
         {
             IdentityUser user = IdentityData.Part<IdentityUser>("user");
             WebHeaderCollection headers = new WebHeaderCollection();
-            if (options.m_userId != null && options.m_userId == user.iamUserId && !string.IsNullOrEmpty(user.token))
+            if (user.Is(options.m_userId) && !string.IsNullOrEmpty(user.token))
             {
                 headers.Add("Authorization", "Bearer " + user.token);
             }

@@ -17,9 +17,9 @@ namespace IDLMIntegrator
             IDictionary<string, string> result = new Dictionary<string, string>();
             foreach (FieldInfo field in typeof(IRealm).GetFields())
             {
-                if (field.FieldType == typeof(string) && field.GetValue(iRealm) != null)
+                if (field.FieldType == typeof(string) && field.GetValue(iRealm) is string value)
                 {
-                    result[field.Name] = (string)field.GetValue(iRealm);
+                    result[field.Name] = value;
                 }
             }
 

@@ -31,9 +31,10 @@ int GetPrivateProfileString(const char *section, const char *key, const char *de
     {
         char *text = Trim(line);
         char *equals = strchr(text, '=');
-        if (*text == '[' && strchr(text, ']') != NULL)
+        char *close = strchr(text, ']');
+        if (*text == '[' && close != NULL)
         {
-            *strchr(text, ']') = '\0';
+            *close = '\0';
             inSection = strcasecmp(Trim(text + 1), section) == 0;
         }
         else if (inSection && equals != NULL)
